@@ -1,0 +1,14 @@
+using System.Threading.Tasks;
+using GALREVAN.BaseService.Entities;
+using GALREVAN.Framework.ApiUtils.Authentication;
+namespace GALREVAN.BaseOrder.Business.BaseOrder.Interceptors
+{
+    public interface IBaseOrderAfterDeletedInterceptor
+    {
+        /// <summary>
+        /// Order sets where this hook runs among the registered after-delete hooks.
+        /// </summary>
+        public int Order { get; }
+        public Task Intercept(BaseOrderEntity order, RequestUser actor);
+    }
+}
