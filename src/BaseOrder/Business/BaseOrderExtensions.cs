@@ -1,6 +1,6 @@
 using GALREVAN.BaseService.Entities;
 using GALREVAN.BaseService.Entities.Interfaces;
-using GALREVAN.Framework.Entities.Interfaces;
+using GALREVAN.BaseOrderService.Business;
 using System;
 using System.Collections.Generic;
 using System.Linq;

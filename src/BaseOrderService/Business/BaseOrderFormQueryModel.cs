@@ -1,5 +1,4 @@
 using GALREVAN.Framework.Common;
-using GALREVAN.Framework.Models;
 using GALREVAN.Framework.Entities.Enums;
 
 namespace GALREVAN.BaseOrderService.Business

@@ -1,5 +1,4 @@
 using GALREVAN.Framework.Common;
-using GALREVAN.Metadata.Models.ApiRelated.Common;
 
 namespace GALREVAN.BaseOrderService.Business
 {

@@ -3,7 +3,6 @@ using GALREVAN.BaseService.Entities;
 using GALREVAN.BaseService.Entities.Interfaces;
 using GALREVAN.Framework.Common;
 using GALREVAN.Framework.Entities;
-using GALREVAN.Metadata.Models.ValueObjects;
 using System;
 using System.Security.Principal;
 using System.Threading.Tasks;

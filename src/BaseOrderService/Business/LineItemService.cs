@@ -1,6 +1,5 @@
 using GALREVAN.Framework.Common;
 using GALREVAN.Framework.Entities;
-using GALREVAN.Metadata.Models.ApiRelated.Common;
 using GALREVAN.BaseService.Entities;
 
 namespace GALREVAN.BaseOrderService.Business

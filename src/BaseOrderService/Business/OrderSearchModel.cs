@@ -1,4 +1,3 @@
-using GALREVAN.Framework.Business.BusinessModels;
 using GALREVAN.Framework.Common;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

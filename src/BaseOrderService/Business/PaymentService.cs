@@ -1,0 +1,6 @@
+namespace GALREVAN.BaseOrderService.Business
+{
+    public class PaymentService : IPaymentService
+    {
+    }
+}
