@@ -11,16 +11,16 @@ namespace GALREVAN.BaseOrder.Business
     {
         /// <summary>
         /// Returns null when no form is named "Default" (case-insensitive). A form with a null Name
-        /// throws.
+        /// is not the default one.
         /// </summary>
         public static IEnumerable<ILineItem> GetFirstFormLineItems(this IOrderGroup orderGroup)
         {
-            return orderGroup.OrderForms.FirstOrDefault(x => x.Name.Equals("Default", StringComparison.OrdinalIgnoreCase))?.LineItems;
+            return orderGroup.OrderForms.FirstOrDefault(x => string.Equals(x.Name, "Default", StringComparison.OrdinalIgnoreCase))?.LineItems;
         }
 
         public static IOrderForm GetFirstForm(this IOrderGroup orderGroup)
         {
-            return orderGroup.OrderForms.FirstOrDefault(x => x.Name.Equals("Default", StringComparison.OrdinalIgnoreCase));
+            return orderGroup.OrderForms.FirstOrDefault(x => string.Equals(x.Name, "Default", StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>
@@ -48,10 +48,8 @@ namespace GALREVAN.BaseOrder.Business
             var payment = orderForm?.Payments?.FirstOrDefault();
             if (payment == null)
             {
+                // CreatePayment adds the new payment to the form, so a second call finds it.
                 payment = CreatePayment(orderGroup, orderForm);
-                // ToList builds a separate list, so the new payment is never added to
-                // orderForm.Payments and a second call creates another payment.
-                orderForm.Payments.ToList().Add(payment);
             }
             return payment;
         }
@@ -79,7 +77,8 @@ namespace GALREVAN.BaseOrder.Business
                 BillingAddressId = "BillingAddress",
                 StatusEnumObj = BaseService.Entities.Enums.PaymentStatusEnum.Placed
             };
-            orderForm.Payments.ToList().Add(payment);
+            var form = (OrderForm)orderForm;
+            form.PaymentEntities = (form.PaymentEntities ?? Enumerable.Empty<OrderPayment>()).Append(payment).ToList();
             return payment;
         }
     }

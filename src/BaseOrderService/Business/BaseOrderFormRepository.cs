@@ -185,13 +185,16 @@ namespace GALREVAN.BaseOrderService.Business
                 var deleteIds = oldOrderForms.Select(x => x.OrderFormId).ToList();
                 foreach (var form in orderForms)
                 {
-                    // A form is kept when any one of id, order number, name or type matches an old
-                    // form. Only the incoming OrderFormId is removed from the delete list, though,
-                    // so an old form matched only by number, name or type keeps its own id in
-                    // deleteIds and is deleted.
-                    if (oldOrderForms.Any(x => x.OrderFormId == form.OrderFormId || x.OrderNumber == form.OrderNumber || x.Name == form.Name || x.Type == form.Type))
+                    // An old form is kept when the save below will match it: by order number, then
+                    // type, then name, then id, as SaveAsync looks it up. Its own id leaves the
+                    // delete list.
+                    var kept = oldOrderForms.FirstOrDefault(x => !string.IsNullOrEmpty(form.OrderNumber) && x.OrderNumber == form.OrderNumber)
+                        ?? oldOrderForms.FirstOrDefault(x => !string.IsNullOrEmpty(form.Type) && x.Type == form.Type)
+                        ?? oldOrderForms.FirstOrDefault(x => !string.IsNullOrEmpty(form.Name) && x.Name == form.Name)
+                        ?? oldOrderForms.FirstOrDefault(x => x.OrderFormId == form.OrderFormId);
+                    if (kept != null)
                     {
-                        deleteIds.Remove(form.OrderFormId);
+                        deleteIds.Remove(kept.OrderFormId);
                     }
                     form.OrderId = (Guid)orderId;
                 }

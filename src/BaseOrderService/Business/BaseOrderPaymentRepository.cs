@@ -236,18 +236,16 @@ namespace GALREVAN.BaseOrderService.Business
             {
                 foreach (var payment in orderPayments)
                 {
-                    if (orderPaymentsExist.Any(x =>
+                    if (!orderPaymentsExist.Any(x =>
                             x.PaymentId == payment.PaymentId
                             || x.StatusEnumObj != PaymentStatusEnum.Void
                             || (!string.IsNullOrEmpty(payment.InvoiceNumber) && x.InvoiceNumber == payment.InvoiceNumber)))
                     {
-                        payment.OrderId = orderId.AsPrimitive();
-                        payment.OrderFormId = orderFormId.AsPrimitive();
-                    }
-                    else
-                    {
                         orderPaymentsExistIds.Remove(payment.PaymentId);
                     }
+
+                    payment.OrderId = orderId.AsPrimitive();
+                    payment.OrderFormId = orderFormId.AsPrimitive();
                 }
             }
 

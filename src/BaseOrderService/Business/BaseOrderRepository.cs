@@ -131,7 +131,7 @@ namespace GALREVAN.BaseOrderService.Business
         }
         /// <summary>
         /// The index passed to each item keeps parameter names unique across queries. The clauses
-        /// are appended with no AND between them.
+        /// are joined with AND, so every query's own threshold check must hold.
         /// </summary>
         public RawSQLModel BuildMetaDataQuery(List<MetadataFilterQuery> metadataFilter)
         {
@@ -143,6 +143,8 @@ namespace GALREVAN.BaseOrderService.Business
             {
                 // The running index i becomes this query's parameter-name prefix.
                 var e = BuildMetaDataQueryItem(item,i);
+                if (i > 0)
+                    misSQl += " AND ";
                 misSQl+= e.SqlClause;
                 sqlComand.AddRange(e.Parameters);
                 i++;
@@ -420,6 +422,7 @@ namespace GALREVAN.BaseOrderService.Business
             
             res.LastModifiedOnDate = DateTime.Now;
             res.LastModifiedByUserId = actorId;
+            res.ApplicationId = applicationId;
             
             if (order.Name != null)
             {
