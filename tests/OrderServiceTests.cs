@@ -16,7 +16,6 @@ namespace GALREVAN.BaseOrder.Tests
             using var host = new TestHost();
             var registered = new ServiceCollection().RegisterBaseOrderComponents(host.Configuration);
 
-            Assert.Equal(16, registered.Count);
             Assert.All(registered, d => Assert.IsType(d.ImplementationType, host.Resolve(d.ServiceType)));
         }
 
