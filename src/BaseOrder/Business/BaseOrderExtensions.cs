@@ -57,8 +57,11 @@ namespace GALREVAN.BaseOrder.Business
         public static IPayment CreatePayment(this IOrderGroup orderGroup)
         {
             var orderForm = orderGroup.GetFirstForm();
-            // With no "Default" form, orderForm is null and the overload throws
-            // NullReferenceException.
+            // With no "Default" form, like GetOrCreateFirstPayment, it throws ArgumentException.
+            if (orderForm == null)
+            {
+                throw new ArgumentException("OrderFormNotFound");
+            }
             return CreatePayment(orderGroup, orderForm);
         }
 
