@@ -18,7 +18,7 @@ namespace GALREVAN.BaseOrder.Tests
             }, host.ActorId))).ToList();
 
             var synced = await host.Run<IBaseOrderFormRepository, IEnumerable<BaseOrderFormEntity>>(r => r.SaveAsync(host.AppId, new OrderId(OrderGuid),
-                new[] { new BaseOrderFormEntity { Name = "Default", Type = "Main", SubTotal = 4, Total = 7 } }, host.ActorId));
+                new[] { new BaseOrderFormEntity { Name = "Main", Type = "Main", SubTotal = 4, Total = 7 } }, host.ActorId));
             var patched = await host.Run<IBaseOrderFormRepository, IEnumerable<BaseOrderFormEntity>>(r => r.PatchUpdateAsync(host.AppId, new[]
             {
                 new BaseOrderFormPatchUpdateModel { OrderId = OrderGuid, OrderFormId = saved[0].OrderFormId, Total = 9 },
@@ -30,6 +30,7 @@ namespace GALREVAN.BaseOrder.Tests
             var stored = await host.Run<IBaseOrderFormRepository, BaseOrderFormEntity>(r => r.FindAsync(host.AppId, saved[0].OrderFormId));
             Assert.Equal(9, stored.Total);
             Assert.Equal(4, stored.SubTotal);
+            Assert.Equal("Main", stored.Name);
             Assert.Null(await host.Run<IBaseOrderFormRepository, BaseOrderFormEntity>(r => r.FindAsync(host.AppId, saved[1].OrderFormId)));
             Assert.Equal(2, page.TotalRecords);
             Assert.Single(page.Content);
@@ -85,19 +86,25 @@ namespace GALREVAN.BaseOrder.Tests
             Assert.Equal(saved[0].LineItemId, Assert.Single(perForm).LineItemId);
             Assert.Null(await host.Run<IBaseOrderLineItemRepository, BaseOrderLineItemEntity>(r => r.FindAsync(host.AppId, saved[1].LineItemId)));
 
+            await Assert.ThrowsAsync<ArgumentException>(() => host.Run<IBaseOrderLineItemRepository, IEnumerable<BaseOrderLineItemEntity>>(r => r.SaveAsync(host.AppId, new OrderId(OrderGuid),
+                new[] { new BaseOrderLineItemEntity { ItemId = "Z" } }, host.ActorId)));
+            Assert.NotNull(await host.Run<IBaseOrderLineItemRepository, BaseOrderLineItemEntity>(r => r.FindAsync(host.AppId, saved[0].LineItemId)));
+
             var perOrder = (await host.Run<IBaseOrderLineItemRepository, IEnumerable<BaseOrderLineItemEntity>>(r => r.SaveAsync(host.AppId, new OrderId(OrderGuid),
                 new[] { new BaseOrderLineItemEntity { OrderFormId = formId, ItemId = "C", ItemName = "Cup", Quantity = 2 } }, host.ActorId))).Single();
             Assert.Equal("C", Assert.Single(await host.Run<IBaseOrderLineItemRepository, IEnumerable<BaseOrderLineItemEntity>>(r => r.GetByOrderAsync(host.AppId, OrderGuid))).ItemId);
 
-            await host.Run<IBaseOrderLineItemRepository, IEnumerable<BaseOrderLineItemEntity>>(r => r.PatchUpdateAsync(host.AppId, new[]
+            var patched = await host.Run<IBaseOrderLineItemRepository, IEnumerable<BaseOrderLineItemEntity>>(r => r.PatchUpdateAsync(host.AppId, new[]
             {
                 new BaseOrderLineItemPatchUpdateModel { OrderId = OrderGuid, LineItemId = perOrder.LineItemId, ItemName = "Mug" }
             }, host.ActorId));
+            Assert.Equal(DateTimeKind.Utc, Assert.Single(patched).LastModifiedOnDate.Value.Kind);
             var page = await host.Run<IBaseOrderLineItemRepository, Pagination<BaseOrderLineItemEntity>>(r => r.GetAllAsync(host.AppId, new BaseOrderLineItemQueryModel { FullTextSearch = "Mug" }));
             Assert.Equal(2, Assert.Single(page.Content).Quantity);
 
             await host.Run<IBaseOrderLineItemRepository, IEnumerable<BaseOrderLineItemEntity>>(r => r.DeleteAsync(host.AppId, new[] { perOrder.LineItemId }, host.ActorId));
             Assert.Empty(await host.Run<IBaseOrderLineItemRepository, IEnumerable<BaseOrderLineItemEntity>>(r => r.GetByOrderFormAsync(host.AppId, formId)));
+            Assert.Empty(await host.Run<IBaseOrderLineItemRepository, IEnumerable<BaseOrderLineItemEntity>>(r => r.SaveAsync(host.AppId, new OrderId(OrderGuid), null, host.ActorId)));
         }
 
         [Fact]
@@ -124,6 +131,7 @@ namespace GALREVAN.BaseOrder.Tests
 
             await host.Run<IBaseOrderAddressRepository, IEnumerable<BaseOrderAddressEntity>>(r => r.DeleteAsync(host.AppId, new[] { stored.OrderAddressId }, host.ActorId));
             Assert.Empty(await host.Run<IBaseOrderAddressRepository, IEnumerable<BaseOrderAddressEntity>>(r => r.GetByOrderAsync(host.AppId, OrderGuid)));
+            Assert.Empty(await host.Run<IBaseOrderAddressRepository, IEnumerable<BaseOrderAddressEntity>>(r => r.SaveAsync(host.AppId, new OrderId(OrderGuid), null, host.ActorId)));
         }
 
         [Fact]
@@ -148,6 +156,9 @@ namespace GALREVAN.BaseOrder.Tests
             var onEmptyForm = await host.Run<IBaseOrderPaymentRepository, IEnumerable<BaseOrderFormPaymentEntity>>(r => r.SaveAsync(host.AppId, new OrderId(OrderGuid), new OrderFormId(emptyForm),
                 new[] { new BaseOrderFormPaymentEntity { Amount = 5 } }, host.ActorId));
             Assert.Equal((OrderGuid, emptyForm), (Assert.Single(onEmptyForm).OrderId, onEmptyForm.Single().OrderFormId));
+            var resent = await host.Run<IBaseOrderPaymentRepository, IEnumerable<BaseOrderFormPaymentEntity>>(r => r.SaveAsync(host.AppId, new OrderId(OrderGuid), new OrderFormId(emptyForm),
+                new[] { new BaseOrderFormPaymentEntity { PaymentId = onEmptyForm.Single().PaymentId, Amount = 5 } }, host.ActorId));
+            Assert.Equal(onEmptyForm.Single().CreatedOnDate, Assert.Single(resent).CreatedOnDate);
 
             await host.Run<IBaseOrderPaymentRepository, IEnumerable<BaseOrderFormPaymentEntity>>(r => r.PatchUpdateAsync(host.AppId, new[]
             {
@@ -161,6 +172,8 @@ namespace GALREVAN.BaseOrder.Tests
             await host.Run<IBaseOrderPaymentRepository, IEnumerable<BaseOrderFormPaymentEntity>>(r => r.DeleteAsync(host.AppId, new[] { saved[0].PaymentId }, host.ActorId));
             Assert.Single(await host.Run<IBaseOrderPaymentRepository, IEnumerable<BaseOrderFormPaymentEntity>>(r => r.GetByOrderAsync(host.AppId, new OrderId(OrderGuid))));
             Assert.Empty(await host.Run<IBaseOrderPaymentRepository, IEnumerable<BaseOrderFormPaymentEntity>>(r => r.GetByOrderFormAsync(host.AppId, new OrderFormId(firstForm))));
+            Assert.Empty(await host.Run<IBaseOrderPaymentRepository, IEnumerable<BaseOrderFormPaymentEntity>>(r => r.SaveAsync(host.AppId, new OrderId(OrderGuid), null, host.ActorId)));
+            Assert.Empty(await host.Run<IBaseOrderPaymentRepository, IEnumerable<BaseOrderFormPaymentEntity>>(r => r.GetByOrderAsync(host.AppId, new OrderId(OrderGuid))));
         }
     }
 }

@@ -150,6 +150,8 @@ namespace GALREVAN.BaseOrderService.Business
         {
             var orderAddresses = await GetByOrderAsync(applicationId, (Guid)orderId);
             var orderAddressesExistIds = orderAddresses.Select(x => x.OrderAddressId).ToList();
+            // The deletions and the upsert below commit together, or not at all.
+            await using var transaction = await _dataContext.Database.BeginTransactionAsync();
 
             if (addresses != null && addresses.Any())
             {
@@ -169,9 +171,10 @@ namespace GALREVAN.BaseOrderService.Business
                 await DeleteAsync(applicationId, orderAddressesExistIds, actorId);
             }
 
-            // A null list still reaches SaveAsync after the deletions, and enumerating it there
-            // throws.
-            return await SaveAsync(applicationId, addresses, actorId);
+            // A null list deletes every address, as an empty one does, and saves none.
+            var saved = await SaveAsync(applicationId, addresses ?? Enumerable.Empty<BaseOrderAddressEntity>(), actorId);
+            await transaction.CommitAsync();
+            return saved;
         }
 
         /// <summary>

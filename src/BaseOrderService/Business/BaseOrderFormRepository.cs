@@ -178,8 +178,10 @@ namespace GALREVAN.BaseOrderService.Business
             // Existing forms are read untracked before anything is deleted, so the later save does
             // not see them as tracked entities.
             var oldOrderForms = (await this.GetByOrderAsync(applicationId, (Guid)orderId)).ToList();
+            // The deletion and the save below commit together, or not at all.
+            await using var transaction = await _dataContext.Database.BeginTransactionAsync();
             // With a null or empty list nothing is deleted and the existing forms stay. The call
-            // below then still runs with that list.
+            // below then saves no form.
             if (orderForms != null && orderForms.Any())
             {
                 var deleteIds = oldOrderForms.Select(x => x.OrderFormId).ToList();
@@ -199,15 +201,17 @@ namespace GALREVAN.BaseOrderService.Business
                     form.OrderId = (Guid)orderId;
                 }
 
-                // Deletion commits in its own SaveChangesAsync before the inner save, so the two
-                // steps are not one transaction.
+                // Deletion runs its own SaveChangesAsync before the inner save, inside the
+                // transaction above.
                 if (deleteIds.Any())
                 {
                     await DeleteAsync(applicationId, deleteIds, actorId);
                 }
             }
             
-            return await this.SaveAsync(applicationId, orderForms, actorId);
+            var saved = await this.SaveAsync(applicationId, orderForms ?? Enumerable.Empty<BaseOrderFormEntity>(), actorId);
+            await transaction.CommitAsync();
+            return saved;
         }
 
         public async Task<IEnumerable<BaseOrderFormEntity>> PatchUpdateAsync(Guid applicationId, IEnumerable<BaseOrderFormPatchUpdateModel> orderForms, Guid actorId)
@@ -239,9 +243,11 @@ namespace GALREVAN.BaseOrderService.Business
                 if (entity == null)
                 {
                     isNew = true;
-                    // A new entity starts as a full mapping of the patch model. The conditional
-                    // copies below only matter for existing rows.
+                    // A new entity starts as a full mapping of the patch model, named "Default"
+                    // when the patch gives no name. The conditional copies below only matter for
+                    // existing rows.
                     entity = AutoMapperUtils.AutoMap<BaseOrderFormPatchUpdateModel, BaseOrderFormEntity>(orderForm);
+                    entity.Name ??= "Default";
                 }
 
                 if (orderForm.OrderId != default)

@@ -219,9 +219,7 @@ namespace GALREVAN.BaseOrderService.Business
             IEnumerable<BaseOrderLineItemEntity> currentLineItemsOnOrder = await this.GetByOrderAsync(applicationId, (Guid)orderId);
             var lineItemsCheckExist = currentLineItemsOnOrder.Select(x => new LineItemCheckExist()
                 {LineItemId = x.LineItemId, ItemId = x.ItemId}).ToList();
-            // With null or empty input every current line is deleted. The following SaveAsync then
-            // enumerates lineItems, so a null value fails at that point, after the deletion has
-            // already been committed.
+            // With null or empty input every current line is deleted and no line is saved.
             if(lineItems != null && lineItems.Any())
             {
                 lineItems.ForEach(o =>
@@ -353,21 +351,21 @@ namespace GALREVAN.BaseOrderService.Business
 
                 item.ApplicationId = applicationId;
 
-                // Timestamps are local time (DateTime.Now), stamped directly instead of through
-                // the tracking helpers used by SaveAsync.
+                // Timestamps are UTC, like those of the tracking helpers used by SaveAsync, but
+                // stamped directly.
                 if (isNew)
                 {
-                    item.CreatedOnDate = DateTime.Now;
+                    item.CreatedOnDate = DateTime.UtcNow;
                     item.CreatedByUserId = actorId;
 
-                    item.LastModifiedOnDate = DateTime.Now;
+                    item.LastModifiedOnDate = DateTime.UtcNow;
                     item.LastModifiedByUserId = actorId;
 
                     this._dataContext.BaseOrderLineItems.Add(item);
                 }
                 else
                 {
-                    item.LastModifiedOnDate = DateTime.Now;
+                    item.LastModifiedOnDate = DateTime.UtcNow;
                     item.LastModifiedByUserId = actorId;
 
                     this._dataContext.BaseOrderLineItems.Update(item);
@@ -392,16 +390,19 @@ namespace GALREVAN.BaseOrderService.Business
             return res;
         }
         /// <summary>
-        /// The delete is committed by its own SaveChangesAsync before the upsert runs, so if the
-        /// upsert fails, the removed lines stay removed.
+        /// The delete runs its own SaveChangesAsync before the upsert, in one transaction with it,
+        /// so if the upsert fails, the removed lines are restored.
         /// </summary>
         protected virtual async Task<IEnumerable<BaseOrderLineItemEntity>> SaveAsyncByOrder(Guid applicationId, IEnumerable<LineItemCheckExist> lineItemsCheckExist, IEnumerable<BaseOrderLineItemEntity> lineItems, Guid actorId)
         {
+            await using var transaction = await _dataContext.Database.BeginTransactionAsync();
             if (lineItemsCheckExist.Any())
             {
                 await DeleteAsync(applicationId, lineItemsCheckExist.Select(x => x.LineItemId), actorId);
             }
-            return await this.SaveAsync(applicationId, lineItems, actorId);
+            var saved = await this.SaveAsync(applicationId, lineItems ?? Enumerable.Empty<BaseOrderLineItemEntity>(), actorId);
+            await transaction.CommitAsync();
+            return saved;
         }
     }
 }

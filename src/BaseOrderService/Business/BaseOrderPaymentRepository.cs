@@ -236,12 +236,12 @@ namespace GALREVAN.BaseOrderService.Business
             {
                 foreach (var payment in orderPayments)
                 {
-                    if (!orderPaymentsExist.Any(x =>
+                    foreach (var kept in orderPaymentsExist.Where(x =>
                             x.PaymentId == payment.PaymentId
                             || x.StatusEnumObj != PaymentStatusEnum.Void
                             || (!string.IsNullOrEmpty(payment.InvoiceNumber) && x.InvoiceNumber == payment.InvoiceNumber)))
                     {
-                        orderPaymentsExistIds.Remove(payment.PaymentId);
+                        orderPaymentsExistIds.Remove(kept.PaymentId);
                     }
 
                     payment.OrderId = orderId.AsPrimitive();
@@ -399,7 +399,7 @@ namespace GALREVAN.BaseOrderService.Business
         /// <summary>
         /// Replaces an order's payment set in two steps. Existing payments whose ids are passed in
         /// are deleted first, then the incoming list is saved. Each step calls SaveChangesAsync on
-        /// its own, so the delete is already committed if the save later throws.
+        /// its own, in one transaction, so the delete is undone if the save later throws.
         /// </summary>
         protected virtual async Task<IEnumerable<BaseOrderFormPaymentEntity>> SaveAsyncByOrder(
             Guid applicationId,
@@ -407,12 +407,15 @@ namespace GALREVAN.BaseOrderService.Business
             IEnumerable<BaseOrderFormPaymentEntity> orderPayments,
             Guid actorId)
         {
+            await using var transaction = await _dataContext.Database.BeginTransactionAsync();
             if (paymentsCheckExist.Any())
             {
                 await DeleteAsync(applicationId, paymentsCheckExist, actorId);
             }
 
-            return await SaveAsync(applicationId, orderPayments, actorId);
+            var saved = await SaveAsync(applicationId, orderPayments ?? Enumerable.Empty<BaseOrderFormPaymentEntity>(), actorId);
+            await transaction.CommitAsync();
+            return saved;
         }
         #endregion
     }

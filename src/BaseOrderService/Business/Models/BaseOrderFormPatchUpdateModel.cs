@@ -15,7 +15,7 @@ namespace GALREVAN.BaseOrderService.Business.Models
 		[StringLength(64)]
 		public string OrderNumber { get; set; }
 		[StringLength(64)]
-		public string Name { get; set; } = "Default";
+		public string Name { get; set; }
 		[StringLength(64)]
 		public string BillingAddressId { get; set; }
 		public decimal? DiscountAmount { get; set; }
