@@ -46,6 +46,12 @@ namespace GALREVAN.BaseOrder.Tests
             Assert.Equal(new[] { "Alpha" }, second.Content.Select(x => x.Name));
             Assert.Equal(3, ids.TotalRecords);
             Assert.Equal(first.Content.Select(x => x.Id), ids.Content);
+
+            var latest = await host.Run<IBaseOrderRepository, Pagination<BaseOrderEntity>>(r => r.GetAllAsync(host.AppId, new BaseOrderQueryModel { PageSize = 1 }));
+            var latestIds = await host.Run<IBaseOrderRepository, Pagination<Guid>>(r => r.GetAllOrderIdsAsync(host.AppId,
+                new BaseOrderQueryModel { Sort = "-LastModifiedOnDate", PageSize = 1 }));
+            Assert.Equal("Beta", Assert.Single(latest.Content).Name);
+            Assert.Equal(latest.Content.Single().Id, Assert.Single(latestIds.Content));
         }
 
         [Fact]
@@ -86,7 +92,7 @@ namespace GALREVAN.BaseOrder.Tests
                             Filter("Color", "Text", "EQ", "red")
                         }
                     },
-                    new MetadataFilterQuery { LinkCombineOperators = "OR", Filters = new List<MetadataFilter> { Filter("Channel", "TEXT", "NQE", "web") } }
+                    new MetadataFilterQuery { LinkCombineOperators = "OR", Filters = new List<MetadataFilter> { Filter("Channel", "TEXT", "NQE", "web"), Filter("Tags", "LIST", "EQ", "gift") } }
                 }
             };
 
@@ -97,7 +103,9 @@ namespace GALREVAN.BaseOrder.Tests
             Assert.StartsWith("SELECT * from dbo.BaseOrders bo where (SELECT COUNT(*) from OPENJSON(Metadata)", sql);
             Assert.Contains("( ( ( FieldName = @FieldName_0_0_0 and TRY_CONVERT(datetime,FieldValues) >= @FieldValue_0_0_0 ) ) OR ( FieldName = @FieldName_0_1_0 and TRY_CONVERT(int,FieldValues) < @FieldValue_0_1_0 ) ) OR ( FieldName = @FieldName_0_2_0 and FieldValues = @FieldValue_0_2_0 )", sql);
             Assert.Contains(") >= @GroupCheck_0 AND (SELECT COUNT(*)", sql);
-            Assert.EndsWith("FieldValues <> @FieldValue_1_0_0 ) ) >= @GroupCheck_1", sql);
+            Assert.Contains("FieldValues <> @FieldValue_1_0_0 ) ) OR ", sql);
+            Assert.EndsWith("FieldValues LIKE @FieldValue110 ) ) >= @GroupCheck_1", sql);
+            Assert.Equal("%gift%", parameters["@FieldValue110"]);
             Assert.Equal(new DateTime(2026, 1, 1), parameters["@FieldValue_0_0_0"]);
             Assert.Equal(10, parameters["@FieldValue_0_1_0"]);
             Assert.Equal("Color", parameters["@FieldName_0_2_0"]);
@@ -117,8 +125,9 @@ namespace GALREVAN.BaseOrder.Tests
             using var host = new TestHost();
             var created = await host.Run<IBaseOrderRepository, BaseOrderEntity>(r => r.PatchUpdateAsync(host.AppId,
                 new OrderPatchRequestModel { Type = "Sale", Name = "New", DisplayName = "Shown" }, host.ActorId));
-            await host.Run<IBaseOrderRepository, BaseOrderEntity>(r => r.PatchUpdateAsync(host.AppId,
+            var renamed = await host.Run<IBaseOrderRepository, BaseOrderEntity>(r => r.PatchUpdateAsync(host.AppId,
                 new OrderPatchRequestModel { Id = created.Id, Name = "Renamed" }, host.ActorId));
+            Assert.Equal((DateTimeKind.Utc, DateTimeKind.Utc), (created.CreatedOnDate.Value.Kind, renamed.LastModifiedOnDate.Value.Kind));
 
             var found = await host.Run<IBaseOrderRepository, BaseOrderEntity>(r => r.FindAsync(host.AppId, created.Id));
             Assert.Equal("Renamed", found.Name);

@@ -113,6 +113,7 @@ namespace GALREVAN.BaseOrder.Tests
             await host.Run<IOrderService, BaseOrderEntity>(s => s.DeleteAsync(host.AppId, saved.Id, host.Actor));
 
             Assert.Null(await host.Run<IBaseOrderRepository, BaseOrderEntity>(r => r.FindAsync(host.AppId, saved.Id)));
+            Assert.Null(await host.Run<IOrderService, BaseOrderEntity>(s => s.DeleteAsync(host.AppId, saved.Id, host.Actor)));
             var deleteEvent = Assert.IsType<LogTrackingCreateEvent>(host.Bus.Messages.Last());
             Assert.Equal((2, ActionEvent.Delete, saved.Id.ToString()), (host.Bus.Messages.Count, deleteEvent.Action, deleteEvent.ObjectId));
         }

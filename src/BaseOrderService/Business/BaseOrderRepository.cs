@@ -84,12 +84,11 @@ namespace GALREVAN.BaseOrderService.Business
                        // "@FieldName1110", and so does index 11, filter 1, compare 0. Such pairs
                        // can clash once there are ten or more metadata queries or filters.
                        sqlComand.Add(new SqlParameter($"@FieldName{index}{i}{z}", item.FieldName));
-                       // The value is wrapped in % signs, so a LIKE operator matches it anywhere
-                       // in the stored text. The = operator from GetFieldOperator compares it with
-                       // the % signs included.
+                       // The value is wrapped in % signs, so the LIKE operator matches it anywhere
+                       // in the stored text.
                        sqlComand.Add(new SqlParameter($"@FieldValue{index}{i}{z}", $"%{item.Compare[z].FieldValues}%"));
                        misSQl +=
-                           $" ( FieldName = @FieldName{index}{i}{z} and FieldValues {GetFieldOperator(item.Compare[z].FieldOperator)} @FieldValue{index}{i}{z} ) ";
+                           $" ( FieldName = @FieldName{index}{i}{z} and FieldValues LIKE @FieldValue{index}{i}{z} ) ";
                        break;
                    default:
                        sqlComand.Add(new SqlParameter($"@FieldName_{index}_{i}_{z}", item.FieldName));
@@ -183,12 +182,12 @@ namespace GALREVAN.BaseOrderService.Business
 
             var sort = String.Empty;
             
-            // An empty sort and "-LastModifiedOnDate" both sort by LastModifiedOnDate ascending,
-            // despite the minus sign. Any other sort text is formatted and given to the paging
-            // helper instead.
+            // An empty sort and "-LastModifiedOnDate" both sort by LastModifiedOnDate descending,
+            // newest first. Any other sort text is formatted and given to the paging helper
+            // instead.
             if (string.IsNullOrWhiteSpace(queryModel.Sort) || queryModel.Sort.Equals("-LastModifiedOnDate"))
             {
-                query = query.OrderBy(x => x.LastModifiedOnDate);
+                query = query.OrderByDescending(x => x.LastModifiedOnDate);
             }
             else
             {
@@ -213,7 +212,7 @@ namespace GALREVAN.BaseOrderService.Business
             
             if (string.IsNullOrWhiteSpace(queryModel.Sort) || queryModel.Sort.Equals("-LastModifiedOnDate"))
             {
-                query = query.OrderBy(x => x.LastModifiedOnDate);
+                query = query.OrderByDescending(x => x.LastModifiedOnDate);
             }
             else
             {
@@ -257,10 +256,10 @@ namespace GALREVAN.BaseOrderService.Business
             
             if (queryModel.CreateOnDateTo != null)
             {
-                // The upper bound becomes 23:59:59 of that day. Times later in that last second
-                // are left out.
+                // The upper bound becomes the last tick of that day, so its whole last second is
+                // included.
                 queryModel.CreateOnDateTo = new DateTime(queryModel.CreateOnDateTo.Value.Year,
-                    queryModel.CreateOnDateTo.Value.Month, queryModel.CreateOnDateTo.Value.Day, 23, 59, 59);
+                    queryModel.CreateOnDateTo.Value.Month, queryModel.CreateOnDateTo.Value.Day, 23, 59, 59).AddTicks(TimeSpan.TicksPerSecond - 1);
                 
                 q = q.Where(x => x.CreatedOnDate <= queryModel.CreateOnDateTo);
             }
@@ -385,8 +384,12 @@ namespace GALREVAN.BaseOrderService.Business
         
         public async Task<BaseOrderEntity> DeleteAsync(Guid applicationId, Guid id, Guid actorId)
         {
-            // If no order matches, res is null and Remove is called with null.
+            // If no order matches, nothing is removed and null reports it not found.
             var res = await _dataContext.BaseOrders.FirstOrDefaultAsync(x => x.ApplicationId == applicationId && x.Id == id);
+            if (res == null)
+            {
+                return null;
+            }
             _dataContext.BaseOrders.Remove(res);
             await _dataContext.SaveChangesAsync();
             return res;
@@ -414,13 +417,13 @@ namespace GALREVAN.BaseOrderService.Business
             if (res == null)
             {
                 res = order.AutoMap<OrderPatchRequestModel, BaseOrderEntity>();
-                // These times use local time (DateTime.Now), while SaveAsync uses UTC.
-                res.CreatedOnDate = DateTime.Now;
+                // These times use UTC, as SaveAsync does.
+                res.CreatedOnDate = DateTime.UtcNow;
                 res.CreatedByUserId = actorId;                
                 isNew = true;
             }
             
-            res.LastModifiedOnDate = DateTime.Now;
+            res.LastModifiedOnDate = DateTime.UtcNow;
             res.LastModifiedByUserId = actorId;
             res.ApplicationId = applicationId;
             

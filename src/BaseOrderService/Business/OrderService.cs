@@ -76,6 +76,10 @@ namespace GALREVAN.BaseOrderService.Business
         public async Task<BaseOrderEntity> DeleteAsync(Guid applicationId, Guid id, RequestUser actor)
         {
             var order = await _baseOrderRepository.DeleteAsync(applicationId, id, actor.UserId);
+            if (order == null)
+            {
+                return null;
+            }
             foreach (var interceptor in _afterDeletedInterceptors.OrderBy(x => x.Order))
             {
                 await interceptor.Intercept(order, actor);
