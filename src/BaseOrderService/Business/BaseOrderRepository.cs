@@ -39,18 +39,17 @@ namespace GALREVAN.BaseOrderService.Business
         /// </summary>
         public RawSQLModel BuildMetaDataQueryItem(MetadataFilterQuery queryModel, int index)
         {
-            var sqlComand = new List<SqlParameter>();
+            var sqlParameters = new List<SqlParameter>();
 
-           string misSQl = "";
+           string whereClause = "";
            var i = 0;
            foreach (var item in queryModel.Filters)
            {
                // Each later filter wraps the text built so far in brackets and adds OR. The count
                // check, not this OR, makes the AND combination hold.
                if (i > 0)
-                   misSQl = " ( " + misSQl + " ) OR ";
+                   whereClause = " ( " + whereClause + " ) OR ";
 
-               var ii = 0;
                for (int z = 0; z < item.Compare.Count; z++)
                {
                    // DataType is upper-cased, so "date", "Date" and "DATE" take the same branch.
@@ -58,52 +57,50 @@ namespace GALREVAN.BaseOrderService.Business
                    switch (item.Compare[z].DataType.ToUpper())
                    {
                    case "DATE":
-                       sqlComand.Add(new SqlParameter($"@FieldName_{index}_{i}_{z}", item.FieldName));
+                       sqlParameters.Add(new SqlParameter($"@FieldName_{index}_{i}_{z}", item.FieldName));
                        // Convert.ToDateTime throws on a value that cannot be parsed, so one bad
                        // date fails the whole search. TRY_CONVERT on the column side yields NULL
                        // for stored values that are not dates, so those rows never match.
-                       sqlComand.Add(new SqlParameter($"@FieldValue_{index}_{i}_{z}", Convert.ToDateTime(item.Compare[z].FieldValues)));    
-                       misSQl +=
+                       sqlParameters.Add(new SqlParameter($"@FieldValue_{index}_{i}_{z}", Convert.ToDateTime(item.Compare[z].FieldValues)));    
+                       whereClause +=
                            $" ( FieldName = @FieldName_{index}_{i}_{z} and TRY_CONVERT(datetime,FieldValues) {GetFieldOperator(item.Compare[z].FieldOperator)} @FieldValue_{index}_{i}_{z} ) ";
            break;
                    case "NUMBER":
-                       sqlComand.Add(new SqlParameter($"@FieldName_{index}_{i}_{z}", item.FieldName));
+                       sqlParameters.Add(new SqlParameter($"@FieldName_{index}_{i}_{z}", item.FieldName));
                        // Convert.ToInt32 throws on values that are not whole numbers or do not fit
                        // in an int, such as "1.5".
-                       sqlComand.Add(new SqlParameter($"@FieldValue_{index}_{i}_{z}", Convert.ToInt32(item.Compare[z].FieldValues)));
-                       misSQl +=$" ( FieldName = @FieldName_{index}_{i}_{z} and TRY_CONVERT(int,FieldValues) {GetFieldOperator(item.Compare[z].FieldOperator)} @FieldValue_{index}_{i}_{z} ) ";
+                       sqlParameters.Add(new SqlParameter($"@FieldValue_{index}_{i}_{z}", Convert.ToInt32(item.Compare[z].FieldValues)));
+                       whereClause +=$" ( FieldName = @FieldName_{index}_{i}_{z} and TRY_CONVERT(int,FieldValues) {GetFieldOperator(item.Compare[z].FieldOperator)} @FieldValue_{index}_{i}_{z} ) ";
            break;
                    case "TEXT":
-                       sqlComand.Add(new SqlParameter($"@FieldName_{index}_{i}_{z}", item.FieldName));
-                       sqlComand.Add(new SqlParameter($"@FieldValue_{index}_{i}_{z}", item.Compare[z].FieldValues));
-                       misSQl +=
+                       sqlParameters.Add(new SqlParameter($"@FieldName_{index}_{i}_{z}", item.FieldName));
+                       sqlParameters.Add(new SqlParameter($"@FieldValue_{index}_{i}_{z}", item.Compare[z].FieldValues));
+                       whereClause +=
                            $" ( FieldName = @FieldName_{index}_{i}_{z} and FieldValues {GetFieldOperator(item.Compare[z].FieldOperator)} @FieldValue_{index}_{i}_{z} ) ";
                        break;
                    case "LIST":
                        // These names have no underscores. Index 1, filter 11, compare 0 gives
                        // "@FieldName1110", and so does index 11, filter 1, compare 0. Such pairs
                        // can clash once there are ten or more metadata queries or filters.
-                       sqlComand.Add(new SqlParameter($"@FieldName{index}{i}{z}", item.FieldName));
+                       sqlParameters.Add(new SqlParameter($"@FieldName{index}{i}{z}", item.FieldName));
                        // The value is wrapped in % signs, so the LIKE operator matches it anywhere
                        // in the stored text.
-                       sqlComand.Add(new SqlParameter($"@FieldValue{index}{i}{z}", $"%{item.Compare[z].FieldValues}%"));
-                       misSQl +=
+                       sqlParameters.Add(new SqlParameter($"@FieldValue{index}{i}{z}", $"%{item.Compare[z].FieldValues}%"));
+                       whereClause +=
                            $" ( FieldName = @FieldName{index}{i}{z} and FieldValues LIKE @FieldValue{index}{i}{z} ) ";
                        break;
                    default:
-                       sqlComand.Add(new SqlParameter($"@FieldName_{index}_{i}_{z}", item.FieldName));
-                       sqlComand.Add(new SqlParameter($"@FieldValue_{index}_{i}_{z}", item.Compare[z].FieldValues));
-                       misSQl +=
+                       sqlParameters.Add(new SqlParameter($"@FieldName_{index}_{i}_{z}", item.FieldName));
+                       sqlParameters.Add(new SqlParameter($"@FieldValue_{index}_{i}_{z}", item.Compare[z].FieldValues));
+                       whereClause +=
                            $"(FieldName = @FieldName_{index}_{i}_{z} and FieldValues {GetFieldOperator(item.Compare[z].FieldOperator)} @FieldValue_{index}_{i}_{z} ) ";
                        break;
                    }
 
-                   ii++;
-
                    // The join word goes only between comparisons, never after the last one. Any
                    // value other than "OR", in any case, joins with AND.
-                   if (ii < item.Compare.Count)
-                       misSQl = misSQl + " " + (string.Equals(item.LinkCombineOperators, "OR", StringComparison.OrdinalIgnoreCase) ? "OR" : "AND") + " ";
+                   if (z + 1 < item.Compare.Count)
+                       whereClause = whereClause + " " + (string.Equals(item.LinkCombineOperators, "OR", StringComparison.OrdinalIgnoreCase) ? "OR" : "AND") + " ";
                }
 
                i++;
@@ -112,7 +109,7 @@ namespace GALREVAN.BaseOrderService.Business
            // The threshold is a string parameter that SQL Server converts to a number for the >=
            // check. For example, with 3 filters combined by AND, 3 of the metadata rows must
            // match.
-           sqlComand.Add(new SqlParameter($"@GroupCheck_{index}",
+           sqlParameters.Add(new SqlParameter($"@GroupCheck_{index}",
                queryModel.LinkCombineOperators == "AND" ? queryModel.Filters.Count.ToString() : "1"));
 
 
@@ -123,10 +120,10 @@ namespace GALREVAN.BaseOrderService.Business
                 (SELECT COUNT(*) from OPENJSON(Metadata) WITH (
                     FieldName nvarchar(100) '$.FieldName',
                     FieldValues nvarchar(100) '$.FieldValues'
-                ) WHERE {misSQl}
+                ) WHERE {whereClause}
                 ) >= @GroupCheck_{index}";
 
-           return new RawSQLModel() { SqlClause = sql, Parameters = sqlComand };
+           return new RawSQLModel() { SqlClause = sql, Parameters = sqlParameters };
         }
         /// <summary>
         /// The index passed to each item keeps parameter names unique across queries. The clauses
@@ -134,22 +131,22 @@ namespace GALREVAN.BaseOrderService.Business
         /// </summary>
         public RawSQLModel BuildMetaDataQuery(List<MetadataFilterQuery> metadataFilter)
         {
-            var sqlComand = new List<SqlParameter>();
+            var sqlParameters = new List<SqlParameter>();
 
-            string misSQl = "";
+            string sqlClause = "";
             var i = 0;
             foreach (var item in metadataFilter)
             {
                 // The running index i becomes this query's parameter-name prefix.
-                var e = BuildMetaDataQueryItem(item,i);
+                var itemQuery = BuildMetaDataQueryItem(item,i);
                 if (i > 0)
-                    misSQl += " AND ";
-                misSQl+= e.SqlClause;
-                sqlComand.AddRange(e.Parameters);
+                    sqlClause += " AND ";
+                sqlClause+= itemQuery.SqlClause;
+                sqlParameters.AddRange(itemQuery.Parameters);
                 i++;
             }
 
-            return new RawSQLModel() { SqlClause = misSQl, Parameters = sqlComand };
+            return new RawSQLModel() { SqlClause = sqlClause, Parameters = sqlParameters };
         }
         
         public RawSQLModel BuildSearchQuery(BaseOrderQueryModel queryModel)
