@@ -70,8 +70,8 @@ namespace GALREVAN.BaseOrderService.Business
             // the mapped groups.
             Pagination<OrderGroup> res = new Pagination<OrderGroup>(orderPage.TotalRecords, orderPage.CurrentPage, orderPage.PageSize);
 
-            var formGroups = await orderPage.Content.SelectAsync(MapperOrder);
-            res.Content = formGroups.ToList();
+            var orderGroups = await orderPage.Content.SelectAsync(MapperOrder);
+            res.Content = orderGroups.ToList();
 
             return res;
         }
@@ -123,8 +123,7 @@ namespace GALREVAN.BaseOrderService.Business
                 cfg.CreateMap<OrderGroup, BaseOrderEntity>(MemberList.None);
             });
 
-            IMapper mapper = configuration.CreateMapper();
-            return mapper;
+            return configuration.CreateMapper();
         }
         /// <summary>
         /// Only maps the order-to-cart direction; no reverse map exists here.
@@ -142,8 +141,7 @@ namespace GALREVAN.BaseOrderService.Business
                 cfg.CreateMap<BaseOrderEntity, CartModel>(MemberList.None);
             });
 
-            IMapper mapper = configuration.CreateMapper();
-            return mapper;
+            return configuration.CreateMapper();
         }
     }
 }
